@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+namespace Tortafen.Action
+{
+    /// <summary>
+    /// Holds every pending runner so none is dropped before it fires; each one removes itself
+    /// through ActionDone when finished.
+    /// </summary>
+    public class ActionController
+    {
+        private List<ActionRunner> _actions;
+
+        public ActionController()
+        {
+            _actions = new List<ActionRunner>();
+        }
+
+        internal void Invoke(IAction action, long after, bool ownThread)
+        {
+            ActionRunner ap = new ActionRunner(action, after, ownThread);
+            // Subscribe before adding, so the finished runner is always removed from the list.
+            ap.ActionDone += new ActionDone(ar_ActionDone);
+            _actions.Add(ap);
+        }
+
+        void ar_ActionDone(ActionRunner action)
+        {
+            _actions.Remove(action);
+        }
+    }
+}
