@@ -110,4 +110,71 @@ namespace Tortafen.TorrentSearch
             this._id = id;
         }
     }
+    /// <summary>
+    /// One search result of a torrent site
+    /// </summary>
+    public class TorrentMatch
+    {
+        private string _title;
+        private string _url;
+        private double _size;
+        private int _seed;
+        private int _leech;
+        private DateTime _date;
+        private string _cookie;
+        private object _id;
+
+        public string Title
+        {
+            get { return this._title; }
+            set { this._title = value; }
+        }
+        /// <summary>
+        /// Address of the .torrent file
+        /// </summary>
+        public string Url
+        {
+            get { return this._url; }
+            set { this._url = value; }
+        }
+        /// <summary>
+        /// Size in bytes
+        /// </summary>
+        public double Size
+        {
+            get { return this._size; }
+            set { this._size = value; }
+        }
+        public int Seed
+        {
+            get { return this._seed; }
+            set { this._seed = value; }
+        }
+        public int Leech
+        {
+            get { return this._leech; }
+            set { this._leech = value; }
+        }
+        public DateTime Date
+        {
+            get { return this._date; }
+            set { this._date = value; }
+        }
+        /// <summary>
+        /// Session cookie of the site that must go with the download, or null
+        /// </summary>
+        public string cookie
+        {
+            get { return this._cookie; }
+            set { this._cookie = value; }
+        }
+        /// <summary>
+        /// The site's id of the torrent
+        /// </summary>
+        public object Id
+        {
+            get { return this._id; }
+            set { this._id = value; }
+        }
+    }
 }
