@@ -1,6 +1,7 @@
 // Stand-in: the torrent site that the search engines of MyTorrents.xml search. It answers
 // searches over its data file (data/site.xml) in XML, logs in with a session cookie, refuses the
-// private search and downloads without that cookie, and serves a .torrent for each torrent.
+// private search and downloads without that cookie, serves a .torrent for each torrent and the
+// RSS and Atom feeds of data/feeds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,6 +61,11 @@ namespace TorrentServers
                 }
                 context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + torrent.GetAttribute("id") + ".torrent\"");
                 Reply(context, 200, "application/x-bittorrent", Bencode.TorrentFile(torrent.GetAttribute("title"), long.Parse(torrent.GetAttribute("size")), Address + "/announce"));
+            }
+            else if (path.StartsWith("/feeds/") && File.Exists(Path.Combine(_dataFolder, "feeds", Path.GetFileName(path))))
+            {
+                string feed = File.ReadAllText(Path.Combine(_dataFolder, "feeds", Path.GetFileName(path))).Replace("{site}", Address);
+                Reply(context, 200, path.EndsWith(".atom") ? "application/atom+xml" : "application/rss+xml", feed);
             }
             else
             {

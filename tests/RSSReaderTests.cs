@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+using Tortafen.RSSReader;
+using Xunit;
+
+namespace MyTorrents.Tests
+{
+    public class RSSReaderTests : StandIns
+    {
+        private const string Feeds = "http://127.0.0.1:8091/feeds/";
+
+        private static string Items(IRSSChannel channel)
+        {
+            return string.Join("\n", channel.Items.Select(i => i.Title + " " + i.Link + " " + i.PublishDate.ToUniversalTime().ToString("yyyy-MM-dd HH:mm")));
+        }
+
+        [Fact]
+        public void AnRssChannelReadsItsTitleDescriptionAndItems()
+        {
+            RSSChannel channel = new RSSChannel(Feeds + "latest.rss");
+            channel.ExpireTime = new TimeSpan(0, 10, 0);
+            Assert.True(channel.Expired());
+            channel.Update();
+            Assert.False(channel.Expired());
+            Assert.Equal("Latest torrents", channel.Title);
+            Assert.Equal("The newest torrents of the site", channel.Description);
+            Assert.Equal("Debian 12 DVD amd64 http://127.0.0.1:8091/download/5 2026-12-01 09:00\n"
+                + "Kubuntu 24.04 Desktop amd64 http://127.0.0.1:8091/download/3 2026-11-20 19:15\n"
+                + "Ubuntu 22.04 Server amd64 http://127.0.0.1:8091/download/2 2026-11-02 10:30", Items(channel));
+        }
+
+        [Fact]
+        public void AnAtomChannelReadsItsEntries()
+        {
+            RSSChannel channel = new RSSChannel(Feeds + "latest.atom");
+            channel.Update();
+            Assert.Equal("Linux torrents", channel.Title);
+            Assert.Equal("The newest Linux images", channel.Description);
+            Assert.Equal("Ubuntu 24.04 Desktop amd64 http://127.0.0.1:8091/download/1 2026-10-20 08:00\n"
+                + "Debian 12 netinst amd64 http://127.0.0.1:8091/download/4 2026-09-01 12:00", Items(channel));
+        }
+
+        /// <summary>
+        /// The transform of the shipped MyTorrents.xml turns the feed's page links into download
+        /// addresses.
+        /// </summary>
+        [Fact]
+        public void ATransformedChannelLinksToTheSitesDownloads()
+        {
+            XmlDocument config = new XmlDocument();
+            config.Load(Path.Combine(Folder, "MyTorrents.xml"));
+            XmlNode transform = config.SelectSingleNode("config/rss/feed/transform");
+            RSSChannel channel = new RSSChannel(Feeds + "details.rss", new Regex(transform.SelectSingleNode("origin").InnerText, RegexOptions.IgnoreCase), transform.SelectSingleNode("basedownload").InnerText);
+            channel.Update();
+            Assert.Equal(new[] { "http://127.0.0.1:8091/download/7", "http://127.0.0.1:8091/download/6" }, channel.Items.Select(i => i.Link));
+        }
+
+        [Fact]
+        public void ACombinedChannelListsTheItemsOfAllItsChannelsNewestFirst()
+        {
+            RSSCombined combined = new RSSCombined("All", "Both feeds");
+            combined.Channels.Add(new RSSChannel(Feeds + "latest.rss"));
+            combined.Channels.Add(new RSSChannel(Feeds + "tv.rss"));
+            combined.Update();
+            Assert.Equal("All", combined.Title);
+            Assert.Equal(new[] { "5", "16", "3", "13", "11", "2" }, combined.Items.Select(i => i.Link.Substring(i.Link.LastIndexOf('/') + 1)));
+        }
+
+        [Fact]
+        public void AnUnreachableFeedLeavesConnectionFailedAndTheError()
+        {
+            RSSChannel channel = new RSSChannel("http://127.0.0.1:8099/feeds/latest.rss");
+            channel.Update();
+            Assert.Equal("Connection failed.", channel.Title);
+            Assert.False(string.IsNullOrEmpty(channel.Description));
+            Assert.True(channel.Expired());
+        }
+
+        [Fact]
+        public void UpdateChannelsRaisesRSSChannelUpdatedForEachExpiredChannel()
+        {
+            RSSChannelManager manager = RSSChannelManager.Instance();
+            manager.Channels.Clear();
+            manager.Channels.Add(new RSSChannel(Feeds + "tv.rss"));
+            IRSSChannel updated = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            RSSChannelUpdated handler = c => { updated = c; done.Set(); };
+            manager.RSSChannelUpdated += handler;
+            try
+            {
+                manager.UpdateChannels(false);
+                Assert.True(done.WaitOne(10000));
+                Assert.Equal("TV torrents", updated.Title);
+                Assert.Equal(3, updated.Items.Count);
+            }
+            finally
+            {
+                manager.RSSChannelUpdated -= handler;
+                manager.Channels.Clear();
+            }
+        }
+    }
+}
