@@ -4,18 +4,22 @@ namespace TorrentServers
     public class Servers
     {
         private TrackerSite _site;
+        private UTorrentWebUI _utorrent;
 
         public static Servers Start(string dataFolder, int sitePort, int utorrentPort, int azureusPort)
         {
             Servers servers = new Servers();
             servers._site = new TrackerSite(dataFolder, sitePort);
             servers._site.Start();
+            servers._utorrent = new UTorrentWebUI(dataFolder, utorrentPort);
+            servers._utorrent.Start();
             return servers;
         }
 
         public void Stop()
         {
             _site.Stop();
+            _utorrent.Stop();
         }
     }
 }
