@@ -231,10 +231,10 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream());
-            // True means failure. It is true whenever the word "error" appears anywhere in the
-            // response, in any case, including inside a download's name.
-            return streamReader.ReadToEnd().ToLower().Contains("error");
+            using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
+                // True means failure. It is true whenever the word "error" appears anywhere in the
+                // response, in any case, including inside a download's name.
+                return streamReader.ReadToEnd().ToLower().Contains("error");
         }
         /// <summary>
         /// Restart/Starts download
@@ -260,8 +260,8 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream());
-            return streamReader.ReadToEnd().ToLower().Contains("error");
+            using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
+                return streamReader.ReadToEnd().ToLower().Contains("error");
         }
         /// <summary>
         /// Pauses download
@@ -286,8 +286,8 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream());
-            return streamReader.ReadToEnd().ToLower().Contains("error");
+            using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
+                return streamReader.ReadToEnd().ToLower().Contains("error");
         }
         /// <summary>
         /// Remove download
@@ -330,8 +330,8 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream());
-            return streamReader.ReadToEnd().ToLower().Contains("error");
+            using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
+                return streamReader.ReadToEnd().ToLower().Contains("error");
         }
 
 
@@ -377,8 +377,8 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream());
-            return streamReader.ReadToEnd().ToLower().Contains("error");
+            using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
+                return streamReader.ReadToEnd().ToLower().Contains("error");
         }
 
         /// <summary>
@@ -415,7 +415,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             XmlDocument doc = new XmlDocument();
-            doc.Load(request.GetResponse().GetResponseStream());
+            using (WebResponse response = request.GetResponse()) doc.Load(response.GetResponseStream());
             XmlNode Answ = doc.SelectSingleNode("//RESPONSE");
             // InnerText is never null for an existing node, so an empty category comes back as "".
             // A missing RESPONSE node throws instead.
@@ -447,7 +447,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             XmlDocument doc = new XmlDocument();
-            doc.Load(request.GetResponse().GetResponseStream());
+            using (WebResponse response = request.GetResponse()) doc.Load(response.GetResponseStream());
             int retval;
             // If parsing fails, retval is left at 0, so a bad or error response looks the same as
             // rank 0.

@@ -83,7 +83,7 @@ namespace AzureusEngine.AzCommunication
             doc.XmlResolver = null;
             // The response is loaded before any entry is parsed, so an incomplete download list is
             // never built.
-            doc.Load(request.GetResponse().GetResponseStream());
+            using (WebResponse response = request.GetResponse()) doc.Load(response.GetResponseStream());
 
             XmlNodeList nodeList = doc.DocumentElement.SelectNodes(@"//ENTRY");
 

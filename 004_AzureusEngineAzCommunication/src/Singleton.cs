@@ -124,6 +124,7 @@ namespace AzureusEngine.AzCommunication
             // are not fetched.
             doc.XmlResolver = null;
             doc.Load(stream);
+            stream.Close();
 
             try
             {

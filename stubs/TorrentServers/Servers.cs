@@ -5,6 +5,7 @@ namespace TorrentServers
     {
         private TrackerSite _site;
         private UTorrentWebUI _utorrent;
+        private AzureusServer _azureus;
 
         public static Servers Start(string dataFolder, int sitePort, int utorrentPort, int azureusPort)
         {
@@ -13,6 +14,8 @@ namespace TorrentServers
             servers._site.Start();
             servers._utorrent = new UTorrentWebUI(dataFolder, utorrentPort);
             servers._utorrent.Start();
+            servers._azureus = new AzureusServer(dataFolder, azureusPort);
+            servers._azureus.Start();
             return servers;
         }
 
@@ -20,6 +23,7 @@ namespace TorrentServers
         {
             _site.Stop();
             _utorrent.Stop();
+            _azureus.Stop();
         }
     }
 }

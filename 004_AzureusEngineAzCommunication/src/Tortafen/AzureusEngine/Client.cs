@@ -137,7 +137,7 @@ namespace Tortafen.AzureusEngine {
             // connections.
             utorrent.PeersConnected = download.Scrape_Result.Seeders + download.Scrape_Result.Leechers;
             utorrent.Progress = download.Stats.Completed;
-            utorrent.Ratio = (long)download.Stats.Share_Ratio * 100;
+            utorrent.Ratio = (long)(download.Stats.Share_Ratio * 100);
             utorrent.Remaining = download.Remaining;
             utorrent.SeedsConnected = download.Scrape_Result.Seeders;
             utorrent.SeedsInSwarm = 0;
