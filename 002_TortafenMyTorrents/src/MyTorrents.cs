@@ -5,7 +5,6 @@ using MediaPortal.Configuration;
 using MediaPortal.Dialogs;
 using MediaPortal.GUI.Library;
 using MediaPortal.Player;
-using MediaPortal.Profile;
 using Tortafen.RSSReader;
 using Tortafen.TorrentSearch;
 using Tortafen.UTorrentEngine;

@@ -8,7 +8,6 @@ using MediaPortal.Dialogs;
 using MediaPortal.GUI.Library;
 using MediaPortal.Player;
 using MediaPortal.Util;
-using MediaPortal.Ripper;
 
 using Tortafen.UTorrentEngine;
 using Tortafen.TorrentSearch;

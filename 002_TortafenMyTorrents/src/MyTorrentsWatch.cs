@@ -8,16 +8,8 @@ using System.Text.RegularExpressions;
 using MediaPortal.Configuration;
 using MediaPortal.Dialogs;
 using MediaPortal.GUI.Library;
-using MediaPortal.IR;
 using MediaPortal.Player;
-using MediaPortal.Playlists;
-using MediaPortal.Profile;
-using MediaPortal.RedEyeScrobbler;
 using MediaPortal.Util;
-using MediaPortal.GUI.Video;
-using MediaPortal.Ripper;
-using MediaPortal.Database;
-using MediaPortal.Picture;
 
 using Tortafen.TorrentSearch;
 

@@ -1,8 +1,6 @@
 using System;
-using SQLite.NET;
 using MediaPortal.GUI.Library;
 using MediaPortal.Dialogs;
-using Tortafen.MyTorrents.Sort;
 
 namespace Tortafen.MyTorrents
 {

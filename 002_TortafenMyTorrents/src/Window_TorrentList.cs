@@ -155,7 +155,7 @@ namespace Tortafen.MyTorrents
                     if (selected != null)
                     {
                        
-                        MediaPortal.GUI.Library.GUIWindow window = MediaPortal.GUI.Library.GUIWindowManager.GetWindow((int)Windows.TorrentDetails);
+                        MediaPortal.GUI.Library.GUIWindow window = MediaPortal.GUI.Library.GUIWindowManager.GetWindow((int)Window.WINDOW_MYTORRENTS_DETAILS);
                         // The details window is created, skinned and registered on first use, then
                         // reused.
                         if (window == null)
@@ -167,7 +167,7 @@ namespace Tortafen.MyTorrents
                             MediaPortal.GUI.Library.GUIWindowManager.Add(ref window);
                         } 
                         (window as View_TorrentDetails).TorrentHash = (torrentList.SelectedListItem.AlbumInfoTag as UTorrent).Hash;
-                        MediaPortal.GUI.Library.GUIWindowManager.ActivateWindow((int)Windows.TorrentDetails);
+                        MediaPortal.GUI.Library.GUIWindowManager.ActivateWindow((int)Window.WINDOW_MYTORRENTS_DETAILS);
                     }
                     if (label != null)
                     {

@@ -1,7 +1,7 @@
 // Stand-in for MediaPortal: the console host. It loads a plug-in as MediaPortal does at start,
 // opens the plug-in's home window and reads commands from standard input:
-//   show       the active window: its buttons, labels (#properties filled in), list rows and the
-//              properties its labels name
+//   show       the active window: its buttons, labels and lists (#properties filled in), list
+//              rows and the properties its labels name
 //   select N   select row N of the window's list
 //   click ID   click the control of that id (a click on a list selects its item)
 //   menu       the window's context menu
@@ -126,10 +126,11 @@ namespace MediaPortal
             Console.WriteLine("window {0}", window.GetID);
             foreach (GUIControl control in window.Controls)
             {
+                string text = Regex.Replace(control.Label, @"#[\w.]+", m => GUIPropertyManager.GetProperty(m.Value));
                 if (control is GUIListControl)
                 {
                     GUIListControl list = (GUIListControl)control;
-                    Console.WriteLine("  list {0}:", control.GetID);
+                    Console.WriteLine("  list {0}: {1}", control.GetID, text);
                     int index = 0;
                     foreach (GUIListItem item in list.ListItems)
                     {
@@ -138,7 +139,6 @@ namespace MediaPortal
                 }
                 else
                 {
-                    string text = Regex.Replace(control.Label, @"#[\w.]+", m => GUIPropertyManager.GetProperty(m.Value));
                     Console.WriteLine("  {0} {1}: {2}{3}{4}", control is GUIButtonControl ? "button" : "label", control.GetID, text, control.Disabled ? " (disabled)" : "", control.Visible ? "" : " (hidden)");
                 }
             }
