@@ -24,7 +24,7 @@ namespace Tortafen.MyTorrents
             UpdateTorrentList(true);
         }
 
-        private void UpdateTorrentList(bool timed)
+        protected virtual void UpdateTorrentList(bool timed)
         {
             // Skin controls are bound only after the skin loads, so updates that arrive earlier
             // are ignored.
