@@ -3,12 +3,14 @@ using System.IO;
 using MediaPortal;
 using MediaPortal.GUI.Library;
 using Tortafen.MyTorrents;
+using Tortafen.RSSReader;
 
 namespace MyTorrents.Tests
 {
     /// <summary>
     /// The plug-in in the stand-in host, as `mono MediaPortal.exe MyTorrents.dll` runs it, with a
-    /// fresh config folder holding the shipped MyTorrents.xml.
+    /// fresh config folder holding the shipped MyTorrents.xml. The plug-in's singletons outlive a
+    /// start of the host in one process, so what a start adds to them is taken away first.
     /// </summary>
     public abstract class PluginHost : StandIns
     {
@@ -29,6 +31,7 @@ namespace MyTorrents.Tests
             configuration.Settings["uTorrent.Backend"] = backend;
             configuration.Settings["uTorrent.Server.Port"] = port.ToString();
             Log.Instance().Clear();
+            RSSChannelManager.Instance().Channels.Clear();
             return Captured("", delegate { Plugin = Host.Start(Path.Combine(Folder, "MyTorrents.dll"), Path.Combine(Folder, "skin"), ConfigFolder); });
         }
 

@@ -16,10 +16,17 @@ namespace MyTorrents.Tests
     {
         protected static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
         private Servers _servers = Servers.Start(Path.Combine(Folder, "data"), 8091, 8092, 8093);
+        private bool _stopped;
 
-        public virtual void Dispose()
+        public void Dispose()
         {
-            _servers.Stop();
+            StopServers();
+        }
+
+        protected void StopServers()
+        {
+            if (!_stopped) _servers.Stop();
+            _stopped = true;
         }
 
         /// <summary>

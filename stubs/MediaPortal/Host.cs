@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using MediaPortal.Configuration;
 using MediaPortal.Dialogs;
 using MediaPortal.GUI.Library;
@@ -46,6 +47,9 @@ namespace MediaPortal
         /// </summary>
         public static ISetupForm Start(string pluginFile, string skinFolder, string configFolder)
         {
+            // Plug-ins wait on web requests from pool threads, and mono's requests need pool
+            // threads of their own to finish: start with enough of them.
+            ThreadPool.SetMinThreads(32, 32);
             GUIWindowManager.Reset();
             GUIGraphicsContext.Skin = Path.GetFullPath(skinFolder);
             Config.SetFolder(Config.Dir.Config, Path.GetFullPath(configFolder));
