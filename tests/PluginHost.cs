@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Threading;
 using MediaPortal;
 using MediaPortal.GUI.Library;
 using Tortafen.MyTorrents;
 using Tortafen.RSSReader;
+using Xunit;
 
 namespace MyTorrents.Tests
 {
@@ -25,11 +27,20 @@ namespace MyTorrents.Tests
             if (Directory.Exists(ConfigFolder)) Directory.Delete(ConfigFolder, true);
             Directory.CreateDirectory(ConfigFolder);
             File.Copy(Path.Combine(Folder, "MyTorrents.xml"), Path.Combine(ConfigFolder, "MyTorrents.xml"));
+            File.Copy(Path.Combine(Folder, "MyTorrents_Watchlist.xml"), Path.Combine(ConfigFolder, "MyTorrents_Watchlist.xml"));
             Configuration configuration = Configuration.Instance();
-            configuration.Settings.Remove("TorrentSearch.Config");
-            configuration.Settings.Remove("MyTorrents.GlobalIconMapping");
             configuration.Settings["uTorrent.Backend"] = backend;
             configuration.Settings["uTorrent.Server.Port"] = port.ToString();
+            return RestartHost();
+        }
+
+        /// <summary>
+        /// Starts the host again on the same config folder.
+        /// </summary>
+        protected string RestartHost()
+        {
+            Configuration.Instance().Settings.Remove("TorrentSearch.Config");
+            Configuration.Instance().Settings.Remove("MyTorrents.GlobalIconMapping");
             Log.Instance().Clear();
             RSSChannelManager.Instance().Channels.Clear();
             return Captured("", delegate { Plugin = Host.Start(Path.Combine(Folder, "MyTorrents.dll"), Path.Combine(Folder, "skin"), ConfigFolder); });
@@ -68,6 +79,18 @@ namespace MyTorrents.Tests
                 Console.SetIn(stdin);
             }
             return printed.ToString().Replace("\r\n", "\n");
+        }
+
+        /// <summary>
+        /// Waits up to ten seconds for what another thread does.
+        /// </summary>
+        protected static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(done());
         }
 
         /// <summary>

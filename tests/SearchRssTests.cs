@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using MediaPortal.GUI.Library;
 using Tortafen.MyTorrents;
 using Xunit;
@@ -65,11 +63,7 @@ namespace MyTorrents.Tests
         {
             StartHost("uTorrent", 8092);
             Do("click 6");
-            Stopwatch waited = Stopwatch.StartNew();
-            while (Rows().Any(r => r.StartsWith("http")) && waited.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(100);
-            }
+            WaitFor(() => !Rows().Any(r => r.StartsWith("http")));
             Assert.Equal(new[] { "Latest torrents | The newest torrents of the site", "Linux torrents | The newest Linux images",
                 "Movie pages | Pages of the newest movies", "All new torrents | The latest torrents and the TV episodes together" }, Rows());
             Do("select 3", "click 5");

@@ -81,7 +81,7 @@ namespace Tortafen.MyTorrents
         /// Runs the tracker search on its own thread so the GUI is not blocked. Any exception,
         /// including an unknown tracker name, ends the search silently.
         /// </summary>
-        public virtual void DoSearch()
+        public override void DoSearch()
         {
             Thread thread = new Thread(delegate()
             {
