@@ -64,6 +64,7 @@ namespace MyTorrents.Tests
             Assert.Contains("label 103: Downloading 4\n", shown);
             Assert.Contains("label 104: Seeding 1, ready 2\n", shown);
             Assert.Contains("label 105: Unfinished 5, average progress 34.34%\n", shown);
+            Assert.Equal("icon_tv.png", ((IconMapping)Configuration.Instance().Settings["MyTorrents.GlobalIconMapping"])["TV"]);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -80,25 +81,36 @@ namespace MyTorrents.Tests
             Assert.True(channel.Expired());
         }
 
+        /// <summary>
+        /// UpdateChannels, and RSSUpdater.Start at once, update the expired channels only.
+        /// </summary>
         [Fact]
-        public void UpdateChannelsRaisesRSSChannelUpdatedForEachExpiredChannel()
+        public void UpdatesRaiseRSSChannelUpdatedForEachExpiredChannel()
         {
             RSSChannelManager manager = RSSChannelManager.Instance();
             manager.Channels.Clear();
-            manager.Channels.Add(new RSSChannel(Feeds + "tv.rss"));
-            IRSSChannel updated = null;
-            ManualResetEvent done = new ManualResetEvent(false);
-            RSSChannelUpdated handler = c => { updated = c; done.Set(); };
+            RSSChannel tv = new RSSChannel(Feeds + "tv.rss");
+            tv.ExpireTime = new TimeSpan(0, 10, 0);
+            manager.Channels.Add(tv);
+            List<string> updated = new List<string>();
+            AutoResetEvent done = new AutoResetEvent(false);
+            RSSChannelUpdated handler = c => { lock (updated) updated.Add(c.Title); done.Set(); };
             manager.RSSChannelUpdated += handler;
+            RSSUpdater updater = new RSSUpdater();
             try
             {
                 manager.UpdateChannels(false);
                 Assert.True(done.WaitOne(10000));
-                Assert.Equal("TV torrents", updated.Title);
-                Assert.Equal(3, updated.Items.Count);
+                manager.Channels.Add(new RSSChannel(Feeds + "latest.atom"));
+                updater.Start(60000);
+                Assert.True(done.WaitOne(10000));
+                Thread.Sleep(200);
+                Assert.Equal(new[] { "TV torrents", "Linux torrents" }, updated);
+                Assert.Equal(3, tv.Items.Count);
             }
             finally
             {
+                updater.Stop();
                 manager.RSSChannelUpdated -= handler;
                 manager.Channels.Clear();
             }
