@@ -105,7 +105,7 @@ namespace Tortafen.MyTorrents
                     dlg.DoModal(GetID);
                     if (dlg.IsConfirmed)
                     {
-                        TorrentEngine.Instance().StartDownloading(rssItem.Link, "", true, null, null, "", "", "");
+                        TorrentEngine.Instance().StartDownloading(rssItem.Link, "", System.Convert.ToBoolean(Configuration.Instance().Settings["Torrent.Notifications"]), null, null, "", "", "");
                     }
                 }
             }

@@ -156,7 +156,7 @@ namespace Tortafen.MyTorrents
                 TorrentMatch match = resultList.SelectedListItem.AlbumInfoTag as TorrentMatch;
                 if (match != null && Confirm(match.Title))
                 {
-                    TorrentEngine.Instance().StartDownloading(match.Url, "", true, match.cookie, match.Id, "", "", "");
+                    TorrentEngine.Instance().StartDownloading(match.Url, "", Convert.ToBoolean(Configuration.Instance().Settings["Torrent.Notifications"]), match.cookie, match.Id, "", "", "");
                 }
             }
             base.OnClicked(controlId, control, actionType);
