@@ -108,10 +108,12 @@ namespace MyTorrents.Tests
         public void TheLogWindowShowsTheLogAndItsMenuClearsIt()
         {
             StartHost("uTorrent", 8092);
-            Do("click 7");
+            Do("click 2", "back", "click 7");
             string[] lines = Rows();
             Assert.Contains(lines, l => l.EndsWith(" Configuration loaded | "));
             Assert.Contains(lines, l => l.EndsWith(" Window 5684 activated | "));
+            Assert.Contains("list 5: Lines: " + lines.Length + "\n", Do("show"));
+            TorrentEngine.Instance().UpdateData();
             Assert.Contains("list 5: Lines: " + lines.Length + "\n", Do("show"));
             Do("menu", "1");
             Assert.Empty(Rows());

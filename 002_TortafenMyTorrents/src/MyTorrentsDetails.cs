@@ -44,14 +44,14 @@ namespace Tortafen.MyTorrents
             {
                 GUIListItem item = new GUIListItem();
                 item.Label = file.Filename;
-                item.IconImage = System.IO.Path.Combine(GUIGraphicsContext.Skin, @"\Media\icon_empty_focus1.png");
+                item.IconImage = System.IO.Path.Combine(GUIGraphicsContext.Skin, @"Media\icon_empty_focus1.png");
                 // The file object rides on the item so a click can hand it back to
                 // TorrentDetailsOnClick.
                 item.AlbumInfoTag = file;
                 list.Add(item);
                 // Shows the size and the percent done. For example, 512 MB downloaded of 1024 MB
-                // gives "1 GB (50.00%)"-style text with 50.00.
-                item.Label2 = string.Format("{0} ({1:F2}%)", UnitConvert.SizeToString(file.Filesize), (((double)file.Downloaded / (double)file.Filesize) * (double)100));
+                // gives "1 GB (50.00%)"-style text with 50.00. A file of no bytes is complete.
+                item.Label2 = string.Format("{0} ({1:F2}%)", UnitConvert.SizeToString(file.Filesize), file.Filesize == 0 ? 100 : (((double)file.Downloaded / (double)file.Filesize) * (double)100));
 
             }
 
@@ -132,6 +132,8 @@ namespace Tortafen.MyTorrents
                     file.SetDoNotDownload(this.SelectedHash, FileIndex);
                     break;
                 case "Play File":
+                    g_Player.PlayBackEnded -= new g_Player.EndedHandler(OnPlayBackEnded);
+                    g_Player.PlayBackStopped -= new g_Player.StoppedHandler(OnPlayBackStopped);
                     g_Player.PlayBackEnded += new  g_Player.EndedHandler(OnPlayBackEnded);
                     g_Player.PlayBackStopped += new g_Player.StoppedHandler(OnPlayBackStopped);
                     g_Player.Play(System.IO.Path.Combine(selected.uTorrent.TorrentSavePath, file.Filename));
@@ -148,6 +150,8 @@ namespace Tortafen.MyTorrents
                     // FileIndex is the file's position within the torrent.
                     string FullFileURI1 = string.Format("{0}proxy?sid={1}&file={2}", WebUI, selected.uTorrent.StreamID, FileIndex);
 
+                    g_Player.PlayBackEnded -= new g_Player.EndedHandler(OnPlayBackEnded);
+                    g_Player.PlayBackStopped -= new g_Player.StoppedHandler(OnPlayBackStopped);
                     g_Player.PlayBackEnded += new g_Player.EndedHandler(OnPlayBackEnded);
                     g_Player.PlayBackStopped += new g_Player.StoppedHandler(OnPlayBackStopped);
                     if (MediaPortal.Util.Utils.VideoExtensions.Contains(GetExtension(file.Filename)))
@@ -223,11 +227,12 @@ namespace Tortafen.MyTorrents
         }
 
         /// <summary>
-        /// Each call creates and starts a new timer that advances the shared progress dialog on
-        /// every tick.
+        /// Each call replaces the timer of the previous call with a new one that advances the
+        /// shared progress dialog on every tick, until the bar is full.
         /// </summary>
         public void SetAutoUpdate(double interval, double steps)
         {
+            if (_progressTimer != null) _progressTimer.Dispose();
             _progressTimer = new System.Timers.Timer();
             _progressTimer.Elapsed += new ElapsedEventHandler(_progressTimer_Elapsed);
             _progressTimer.Interval = interval;
@@ -243,6 +248,7 @@ namespace Tortafen.MyTorrents
             // 33, so the bar is clamped to 100 rather than passing it.
             per += (int)(100 / _steps);
             progress.SetPercentage(per > 100 ? 100 : per);
+            if (per >= 100) ((System.Timers.Timer)sender).Dispose();
             progress.ShowProgressBar(true);
             progress.Progress();
         }

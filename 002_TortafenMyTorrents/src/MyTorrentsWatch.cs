@@ -79,7 +79,7 @@ namespace Tortafen.MyTorrents
 
         /// <summary>
         /// Runs the tracker search on its own thread so the GUI is not blocked. Any exception,
-        /// including an unknown tracker name, ends the search silently.
+        /// including an unknown tracker name, ends the search and goes to the log.
         /// </summary>
         public override void DoSearch()
         {
@@ -93,7 +93,7 @@ namespace Tortafen.MyTorrents
 
 			        TorrentSearchEngine tse = new TorrentSearchEngine(Configuration.Instance().Settings["TorrentSearch.Config"] as string);
 			        // First() throws when no configured engine has this name. The catch below then
-			        // ends the search.
+			        // logs it and ends the search.
 			        ITorrentSearch ts = tse.Engines.Where(e=>e.Name == this.tracker).First();
 			        // Keeps only ASCII letters, digits and spaces: "Marvel's Agents" becomes
 			        // "Marvels Agents".
@@ -155,8 +155,9 @@ namespace Tortafen.MyTorrents
                             break;
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
+                    Log.Instance().Print(ex);
                 }
             });
             // A background thread does not keep the process alive on exit.

@@ -7,8 +7,8 @@ namespace Tortafen.MyTorrents
     {
         public Window_TorrentList()
         {
-            // The engine is a singleton, so this handler can fire whenever torrents change, even
-            // while the window is not shown.
+            // The engine is a singleton, so this handler fires whenever torrents change, even
+            // while the window is not shown; only the shown window rebuilds its list.
             TorrentEngine.Instance().TorrentsUpdated += new TorrentsUpdated(Window_TorrentList_TorrentsUpdated);
         }
 
@@ -21,6 +21,7 @@ namespace Tortafen.MyTorrents
 
         private void Window_TorrentList_TorrentsUpdated()
         {
+            if (MediaPortal.GUI.Library.GUIWindowManager.ActiveWindow != GetID) return;
             UpdateTorrentList(true);
         }
 
