@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Text;
+using AzureusEngine.AzCommunication;
 using Tortafen.AzureusEngine;
 using Tortafen.UTorrentEngine;
 using Xunit;
@@ -53,6 +55,10 @@ namespace MyTorrents.Tests
             Assert.Equal(45.0, ubuntu.Progress);
             Assert.Equal(120, ubuntu.Ratio);
             Assert.Equal(40, ubuntu.PeersConnected);
+            Az_Protocol protocol = new Az_Protocol("127.0.0.1", "8093");
+            protocol.InitConnection();
+            protocol.DownloadManager.Update();
+            Assert.Equal(0.12, protocol.DownloadManager.Downloads.First().Stats.Share_Ratio, 6);
         }
 
         [Fact]
@@ -81,12 +87,18 @@ namespace MyTorrents.Tests
             Assert.Equal("32,1,32,1,32,16", Statuses());
             _client.Resume(list);
             Assert.Equal("1,1,32,1,1,16", Statuses());
+            _client.GetResponse("action=pause&hash=" + Ubuntu);
+            Assert.Equal(32, Updated(Ubuntu).Status);
+            _client.GetResponse("action=unpause&hash=" + Ubuntu);
+            Assert.Equal(1, Updated(Ubuntu).Status);
         }
 
         [Fact]
-        public void RemovesWithAndWithoutData()
+        public void RemovesWithAndWithoutDataAndRaisesTorrentRemoved()
         {
             _client.Connect();
+            List<string> removed = new List<string>();
+            _client.TorrentRemoved += t => removed.Add(t.Hash);
             _client.UpdateData();
             _client.GetResponse("action=remove&hash=" + Ubuntu);
             _client.GetResponse("action=removedata&hash=" + Debian);
@@ -94,6 +106,8 @@ namespace MyTorrents.Tests
             Assert.Equal(4, _client.TorrentsAll.Count);
             Assert.Null(_client.TorrentsAll.TorrentByHash(Ubuntu));
             Assert.Null(_client.TorrentsAll.TorrentByHash(Debian));
+            Assert.Equal(new[] { Ubuntu, Debian }, removed);
+            Assert.Null(_client.GetFiles(Ubuntu));
         }
 
         [Fact]
@@ -118,6 +132,17 @@ namespace MyTorrents.Tests
         }
 
         [Fact]
+        public void KeepsTheLettersOfANameBeyondAscii()
+        {
+            _client.Connect();
+            string name = "Amélie 2001 1080p";
+            byte[] torrent = Encoding.UTF8.GetBytes("d4:infod6:lengthi1048576e4:name" + Encoding.UTF8.GetByteCount(name) + ":" + name + "ee");
+            Assert.True(_client.StartDownload(torrent, "amelie.torrent", "", null));
+            _client.UpdateData();
+            Assert.Equal(name, _client.TorrentsAll.Last().Name);
+        }
+
+        [Fact]
         public void TorrentAddedIsRaisedOncePerNewHash()
         {
             _client.Connect();
@@ -127,6 +152,9 @@ namespace MyTorrents.Tests
             _client.UpdateData();
             Assert.Equal(6, added.Distinct().Count());
             Assert.Equal(6, added.Count);
+            _client.StartDownload(new Uri("http://127.0.0.1:8091/download/10"), "TV", null);
+            _client.UpdateData();
+            Assert.Equal(7, added.Count);
         }
     }
 }

@@ -106,9 +106,9 @@ namespace AzureusEngine.AzCommunication
             _conID = sing.ConID;
             _intID = sing.objID;
 
-            // The Singleton constructor turns a missing connection id into an empty string, not
-            // null, so this check passes in that case.
-            if (_conID != null && _intID != null)
+            // The Singleton constructor turns a missing connection id into an empty string, so
+            // that fails here as null does.
+            if (!String.IsNullOrEmpty(_conID) && _intID != null)
             {
                 // Both managers are fetched eagerly here, which replaces any instances cached
                 // earlier by the lazy properties.

@@ -186,15 +186,12 @@ namespace AzureusEngine.AzCommunication
             _state = GetIntValue("//state");
 
 
-            // ASCII encoding turns every non-ASCII character in the inner XML, such as in torrent
-            // names or file names, into '?', so those values arrive altered in Stats, Torrent and
-            // Scrape_Result.
-            MemoryStream ms = new MemoryStream(Encoding.ASCII.GetBytes("<root>" + doc.SelectSingleNode("//stats").InnerXml + "</root>"));
+            MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes("<root>" + doc.SelectSingleNode("//stats").InnerXml + "</root>"));
             _stats = new Stats(ms);
-            ms = new MemoryStream(Encoding.ASCII.GetBytes("<root>" + doc.SelectSingleNode("//torrent").InnerXml + "</root>"));
+            ms = new MemoryStream(Encoding.UTF8.GetBytes("<root>" + doc.SelectSingleNode("//torrent").InnerXml + "</root>"));
             _torrent = new Torrent(ms);
 
-            ms = new MemoryStream(Encoding.ASCII.GetBytes("<root>" + doc.SelectSingleNode("//announce_result").InnerXml + "</root>"));
+            ms = new MemoryStream(Encoding.UTF8.GetBytes("<root>" + doc.SelectSingleNode("//announce_result").InnerXml + "</root>"));
             _anresult = new Scrape_Result(ms);
 
             // This makes a network round trip during construction. It also depends on
@@ -232,9 +229,8 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
-                // True means failure. It is true whenever the word "error" appears anywhere in the
-                // response, in any case, including inside a download's name.
-                return streamReader.ReadToEnd().ToLower().Contains("error");
+                // True means failure: the response holds an ERROR element, in any case.
+                return streamReader.ReadToEnd().ToLower().Contains("<error");
         }
         /// <summary>
         /// Restart/Starts download
@@ -261,7 +257,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
-                return streamReader.ReadToEnd().ToLower().Contains("error");
+                return streamReader.ReadToEnd().ToLower().Contains("<error");
         }
         /// <summary>
         /// Pauses download
@@ -287,7 +283,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
-                return streamReader.ReadToEnd().ToLower().Contains("error");
+                return streamReader.ReadToEnd().ToLower().Contains("<error");
         }
         /// <summary>
         /// Remove download
@@ -331,7 +327,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
-                return streamReader.ReadToEnd().ToLower().Contains("error");
+                return streamReader.ReadToEnd().ToLower().Contains("<error");
         }
 
 
@@ -378,7 +374,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndDocument();
             xmlText.Close();
             using (StreamReader streamReader = new StreamReader(request.GetResponse().GetResponseStream()))
-                return streamReader.ReadToEnd().ToLower().Contains("error");
+                return streamReader.ReadToEnd().ToLower().Contains("<error");
         }
 
         /// <summary>

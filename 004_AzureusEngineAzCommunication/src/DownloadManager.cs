@@ -96,8 +96,7 @@ namespace AzureusEngine.AzCommunication
                 // a well-formed document; an entry with no _object_id throws.
                 String xml = @"<root>" + node.InnerXml + "</root>";
 
-                // Encoding.ASCII turns any non-ASCII character in names into "?".
-                MemoryStream stream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(xml));
+                MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml));
 
                 Download dl = new Download(stream, prot);
                 downloads.Add(dl);

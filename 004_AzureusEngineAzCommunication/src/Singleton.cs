@@ -16,8 +16,8 @@ namespace AzureusEngine.AzCommunication
         protected XmlDocument doc;
 
         /// <summary>
-        /// A missing node makes SelectSingleNode return null rather than throw, so the catch does
-        /// not cover that case and the next line throws NullReferenceException.
+        /// A missing node makes SelectSingleNode return null rather than throw; it yields "" here,
+        /// as 0 or false in the getters below.
         /// </summary>
         protected String GetStringValue(String Key)
         {
@@ -25,6 +25,8 @@ namespace AzureusEngine.AzCommunication
             try
             {
                 x = doc.DocumentElement.SelectSingleNode(Key);
+                if (x == null)
+                    return "";
             }
             catch
             {
@@ -40,6 +42,8 @@ namespace AzureusEngine.AzCommunication
             try
             {
                 x = doc.DocumentElement.SelectSingleNode(Key);
+                if (x == null)
+                    return 0;
             }
             catch
             {
@@ -58,7 +62,6 @@ namespace AzureusEngine.AzCommunication
             {
                 x = doc.DocumentElement.SelectSingleNode(Key);
 
-                // Unlike the other getters, a missing node yields 0 here instead of throwing.
                 if (x == null)
                     return 0;
             }
@@ -68,7 +71,7 @@ namespace AzureusEngine.AzCommunication
             }
             
 
-            return Convert.ToDouble(x.InnerText);
+            return Convert.ToDouble(x.InnerText, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         protected bool GetBoolValue(String Key)
@@ -77,6 +80,8 @@ namespace AzureusEngine.AzCommunication
             try
             {
                 x = doc.DocumentElement.SelectSingleNode(Key);
+                if (x == null)
+                    return false;
             }
             catch
             {
@@ -142,9 +147,7 @@ namespace AzureusEngine.AzCommunication
 
         internal Singleton(XmlReader rdr)
         {
-            // This local variable shadows the field, so the protected value getters cannot be used
-            // on objects built through this constructor.
-            XmlDocument doc = new XmlDocument();
+            doc = new XmlDocument();
             doc.Load(rdr);
 
             _conID = doc.DocumentElement.SelectSingleNode(@"//_connection_id").InnerText;

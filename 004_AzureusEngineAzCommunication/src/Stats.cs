@@ -38,13 +38,13 @@ namespace AzureusEngine.AzCommunication
         }
 
         /// <summary>
-        /// The raw ratio is in thousandths, divided here by 100: a raw 1500 is returned as 15.
+        /// The raw ratio is in thousandths, divided here by 1000: a raw 1500 is returned as 1.5.
         /// </summary>
         public double Share_Ratio
         {
             get
             {
-                return _share_ratio / 100f;
+                return _share_ratio / 1000f;
             }
         }
 
@@ -165,8 +165,7 @@ namespace AzureusEngine.AzCommunication
         internal Scrape_Result(Stream stream)
             : base(stream)
         {
-            // GetIntValue throws when either count element is missing, so the response must
-            // contain both.
+            // GetIntValue gives 0 for a missing count element.
             _non_seed_count = GetIntValue(@"//non_seed_count");
             _seed_count = GetIntValue(@"//seed_count");
         }

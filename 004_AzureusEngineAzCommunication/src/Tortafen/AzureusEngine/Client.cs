@@ -137,7 +137,7 @@ namespace Tortafen.AzureusEngine {
             // connections.
             utorrent.PeersConnected = download.Scrape_Result.Seeders + download.Scrape_Result.Leechers;
             utorrent.Progress = download.Stats.Completed;
-            utorrent.Ratio = (long)(download.Stats.Share_Ratio * 100);
+            utorrent.Ratio = (long)Math.Round(download.Stats.Share_Ratio * 1000);
             utorrent.Remaining = download.Remaining;
             utorrent.SeedsConnected = download.Scrape_Result.Seeders;
             utorrent.SeedsInSwarm = 0;
@@ -172,9 +172,8 @@ namespace Tortafen.AzureusEngine {
                     else
                         labelCount.Add(utor.Label, 1);
                     allList.Add(utor);
-                    // The mapping is only ever added to here, so TorrentAdded fires once per hash
-                    // the first time it is seen. A hash seen earlier stays mapped even after it
-                    // leaves the download list.
+                    // TorrentAdded fires once per hash, the first time it is seen. A hash that
+                    // leaves the download list is unmapped below and raises TorrentRemoved.
                     if (!torrentMapping.ContainsKey(utor.Hash)) {
                         torrentMapping.Add(utor.Hash, down);
                         
@@ -190,8 +189,14 @@ namespace Tortafen.AzureusEngine {
 
                 foreach (UTorrent utor in allList) {
                     UTorrent utorrent = _torrentsAll.TorrentByHash(utor.Hash);
-                    if (utor != null) {
-                        _torrentsAll.Remove(utor);
+                    if (utorrent != null) {
+                        _torrentsAll.Remove(utorrent);
+                    }
+                }
+                foreach (UTorrent utor in _torrentsAll) {
+                    torrentMapping.Remove(utor.Hash);
+                    if (TorrentRemoved != null) {
+                        TorrentRemoved(utor);
                     }
                 }
 
@@ -234,7 +239,7 @@ namespace Tortafen.AzureusEngine {
                     }
                 }
             }
-            if (request.Contains("start")) {
+            if (request.Contains("start") || request.Contains("unpause")) {
                     
                 if (torrentMapping.ContainsKey(hash )) {
                     torrentMapping[hash ].Start();
@@ -246,7 +251,7 @@ namespace Tortafen.AzureusEngine {
                     torrentMapping[hash].Stop();
                 }
             }
-            if (request.Contains("pause")) {
+            if (request.Contains("pause") && !request.Contains("unpause")) {
 
                 if (torrentMapping.ContainsKey(hash)) {
                     torrentMapping[hash].Pause();
@@ -320,6 +325,7 @@ namespace Tortafen.AzureusEngine {
             // An empty label leaves the client's existing category unchanged.
             if ( label != "" )
                 down.Category = label;
+            torrentMapping[down.Torrent.Hash] = down;
             if (TorrentAdded != null)
                 TorrentAdded(toUtorrent(down));
             return true;
