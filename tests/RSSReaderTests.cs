@@ -41,6 +41,7 @@ namespace MyTorrents.Tests
             channel.Update();
             Assert.Equal("Linux torrents", channel.Title);
             Assert.Equal("The newest Linux images", channel.Description);
+            Assert.Equal("http://127.0.0.1:8091/", channel.Link);
             Assert.Equal("Ubuntu 24.04 Desktop amd64 http://127.0.0.1:8091/download/1 2026-10-20 08:00\n"
                 + "Debian 12 netinst amd64 http://127.0.0.1:8091/download/4 2026-09-01 12:00", Items(channel));
         }
@@ -78,6 +79,15 @@ namespace MyTorrents.Tests
             channel.Update();
             Assert.Equal("Connection failed.", channel.Title);
             Assert.False(string.IsNullOrEmpty(channel.Description));
+            Assert.True(channel.Expired());
+        }
+
+        [Fact]
+        public void AReplyThatIsNoFeedLeavesTheChannelExpired()
+        {
+            RSSChannel channel = new RSSChannel("http://127.0.0.1:8091/download/1");
+            channel.ExpireTime = new TimeSpan(0, 10, 0);
+            channel.Update();
             Assert.True(channel.Expired());
         }
 

@@ -270,24 +270,25 @@ namespace Tortafen.RSSReader
                     }
                     else
                     {
-                        // Only the two exact content types below are parsed. A type carrying
-                        // parameters such as "; charset=utf-8", or any other type, matches
-                        // nothing, so no items are read, yet the update time is still set below.
-                        switch (res.ContentType)
+                        // The type is read without parameters such as "; charset=utf-8"; a generic
+                        // XML type is read as RSS. Any other type is no feed: nothing is read and
+                        // the update time stays as it was.
+                        switch (res.ContentType.Split(';')[0].Trim())
                         {
                             case "application/rss+xml":
+                            case "application/xml":
+                            case "text/xml":
                                 RSSParser.Parse(ref c, res.GetResponseStream(), Url);
                                 break;
                             case "application/atom+xml":
                                 RSSParser.ParseAtom(ref c, res.GetResponseStream(), Url);
                                 break;
                             default:
-                                break;
+                                return;
                         }
                     }
-                    // Set after the parse attempt, whatever the content type, so Expired() counts
-                    // from this moment even when nothing was parsed. It is skipped when an
-                    // exception is thrown, so a failed fetch leaves the old time in place.
+                    // Set after a parse, so Expired() counts from this moment. It is skipped when
+                    // an exception is thrown, so a failed fetch leaves the old time in place.
                     _updated = DateTime.Now; // update channel time
                 }
             }

@@ -102,11 +102,10 @@ namespace Tortafen.RSSReader
                     //
                     // WARNING: Check that your locale info format is correct. It can match - . or /
                     //
-                    string format = "ddd, dd MMM yyyy HH:mm:ss zzz";
-                    // ParseExact throws FormatException on any other layout; "zzz" accepts numeric
-                    // offsets such as +03:00, not zone names. One bad date stops the whole parse
+                    // Parse takes numeric offsets such as +03:00 or +0300 and the zone names GMT
+                    // and Z; other zone names throw FormatException, which stops the whole parse
                     // after the items already added.
-                    item.PublishDate = DateTime.ParseExact(node.InnerText, format, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None);
+                    item.PublishDate = DateTime.Parse(node.InnerText, DateTimeFormatInfo.InvariantInfo);
                 }
                 node = xn.SelectSingleNode("source");
                 item.Source = node != null ? node.InnerText : "";
@@ -136,9 +135,8 @@ namespace Tortafen.RSSReader
             node = xml.SelectSingleNode("/atom:feed/atom:title", nm);
             channel.Title = node != null ? node.InnerText : "";
             node = xml.SelectSingleNode("/atom:feed/atom:link", nm);
-            // An Atom link usually keeps its address in the href attribute, which InnerText does
-            // not return, so this is often empty.
-            channel.Link = node != null ? node.InnerText : "";
+            // An Atom link keeps its address in the href attribute.
+            channel.Link = node != null ? ((XmlElement)node).GetAttribute("href") : "";
             node = xml.SelectSingleNode("/atom:feed/atom:subtitle", nm);
             channel.Description = node != null ? node.InnerText : "";
             channel.Language = null;
@@ -153,7 +151,7 @@ namespace Tortafen.RSSReader
                 node = xn.SelectSingleNode("atom:title", nm);
                 item.Title = node != null ? node.InnerText : "";
                 node = xn.SelectSingleNode("atom:link", nm);
-                item.Link = node != null ? node.InnerText : "";
+                item.Link = node != null ? ((XmlElement)node).GetAttribute("href") : "";
                 node = xn.SelectSingleNode("atom:summary", nm);
                 item.Description = node != null ? node.InnerText : "";
                 node = xn.SelectSingleNode("atom:author", nm);
@@ -240,8 +238,7 @@ namespace Tortafen.RSSReader
                     //
                     // WARNING: Check that your locale info format is correct. It can match - . or /
                     //
-                    string format = "ddd, dd MMM yyyy HH:mm:ss zzz";
-                    item.PublishDate = DateTime.ParseExact(node.InnerText, format, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None);
+                    item.PublishDate = DateTime.Parse(node.InnerText, DateTimeFormatInfo.InvariantInfo);
                 }
                 node = xn.SelectSingleNode("source");
                 item.Source = node != null ? node.InnerText : "";

@@ -65,7 +65,7 @@ namespace TorrentServers
             else if (path.StartsWith("/feeds/") && File.Exists(Path.Combine(_dataFolder, "feeds", Path.GetFileName(path))))
             {
                 string feed = File.ReadAllText(Path.Combine(_dataFolder, "feeds", Path.GetFileName(path))).Replace("{site}", Address);
-                Reply(context, 200, path.EndsWith(".atom") ? "application/atom+xml" : "application/rss+xml", feed);
+                Reply(context, 200, (path.EndsWith(".atom") ? "application/atom+xml" : "application/rss+xml") + "; charset=utf-8", feed);
             }
             else
             {
