@@ -72,6 +72,7 @@ namespace MyTorrentsCLI
 			{
 				Console.WriteLine("Header Name:{0}, Value :{1}", response.Headers.Keys[i], response.Headers[i]);
 			}
+			response.Close();
 			
 		}
 		
