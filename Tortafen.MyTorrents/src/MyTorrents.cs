@@ -128,46 +128,46 @@ namespace Tortafen.MyTorrents
 
         ConfigData LoadConfiguration()
         {
-            ConfigData _config = new ConfigData();
+            ConfigData configData = new ConfigData();
 
             Configuration config = Configuration.Instance();
             // The path must be stored under TorrentSearch.Config before it is read back for
             // loading further down.
             config.Settings.Add("TorrentSearch.Config", Config.GetFile(Config.Dir.Config, "MyTorrents.xml"));
 
-            _config.Server   = config.Settings["uTorrent.Server.IP"  ] as string;
-            _config.Port     = config.Settings["uTorrent.Server.Port"] as string;
-            _config.User     = config.Settings["uTorrent.Username"    ] as string;
-            _config.Password = config.Settings["uTorrent.Password"    ] as string;
+            configData.Server   = config.Settings["uTorrent.Server.IP"  ] as string;
+            configData.Port     = config.Settings["uTorrent.Server.Port"] as string;
+            configData.User     = config.Settings["uTorrent.Username"    ] as string;
+            configData.Password = config.Settings["uTorrent.Password"    ] as string;
             
             string backend = config.Settings["uTorrent.Backend"] as string;
             // The backend name is compared case-insensitively. Any value other than these two
             // leaves Backend unchanged, and a missing setting makes ToLower throw.
-            if (backend.ToLower() == "azureus") _config.Backend = Backend.Azureus;
-            if (backend.ToLower() == "utorrent") _config.Backend = Backend.uTorrent;
+            if (backend.ToLower() == "azureus") configData.Backend = Backend.Azureus;
+            if (backend.ToLower() == "utorrent") configData.Backend = Backend.uTorrent;
             // A missing setting converts to false. A string other than true or false, in any case,
             // throws a FormatException.
-            _config.Notifiy = Convert.ToBoolean(config.Settings["Torrent.Notifications"]);
+            configData.Notifiy = Convert.ToBoolean(config.Settings["Torrent.Notifications"]);
 
             XmlDocument xmlDoc = new XmlDocument();
             // A missing or malformed MyTorrents.xml throws here, so Init stops before the skin is
             // loaded.
             xmlDoc.Load(Configuration.Instance().Settings["TorrentSearch.Config"] as string);
-            _config.MyTorrentsConfiguration = xmlDoc;
+            configData.MyTorrentsConfiguration = xmlDoc;
 
             Log.Instance().Print("Configuration loaded");
-            return _config;
+            return configData;
         }
 
         // function that sets up the connections
-        bool EstablishConnection(ConfigData _config)
+        bool EstablishConnection(ConfigData configData)
         {
             // A missing port converts to 0, and a non-numeric port throws a FormatException.
-            bool returnValue = TorrentEngine.Initialize(_config.Server, 
-                                                        Convert.ToInt32(_config.Port),
-                                                        _config.User,
-                                                        _config.Password,
-                                                        _config.Backend);
+            bool returnValue = TorrentEngine.Initialize(configData.Server, 
+                                                        Convert.ToInt32(configData.Port),
+                                                        configData.User,
+                                                        configData.Password,
+                                                        configData.Backend);
 
             // The update handler is attached whether or not Initialize succeeded.
             TorrentEngine.Instance().TorrentsUpdated += new TorrentsUpdated(_TorrentsUpdated);
@@ -193,9 +193,9 @@ namespace Tortafen.MyTorrents
         }
 
         // function that loads configuration from xml
-        bool LoadIconMappings(ConfigData _config)
+        bool LoadIconMappings(ConfigData configData)
         {
-            XmlDocument xmlDoc = _config.MyTorrentsConfiguration;
+            XmlDocument xmlDoc = configData.MyTorrentsConfiguration;
 
             IconMapping iconMapping = new IconMapping();
 
@@ -222,9 +222,9 @@ namespace Tortafen.MyTorrents
             return true;
         }
 
-        bool LoadRssChannels(ConfigData _config)
+        bool LoadRssChannels(ConfigData configData)
         {
-            XmlDocument xmlDoc = _config.MyTorrentsConfiguration;
+            XmlDocument xmlDoc = configData.MyTorrentsConfiguration;
             RSSChannelManager rssManager = RSSChannelManager.Instance();
 
             foreach (XmlNode node in xmlDoc.SelectNodes("config/rss/feed"))
@@ -533,7 +533,7 @@ namespace Tortafen.MyTorrents
                 if (_TorrentSearch == null)
                 {
                     _TorrentSearch = new View_TorrentSearch();
-                    GUIWindow tmp = _TorrentSearch as GUIWindow;
+                    GUIWindow tmp = _TorrentSearch;
 
                     tmp.Init();
                     tmp.Restore();
@@ -619,7 +619,7 @@ namespace Tortafen.MyTorrents
                 {
                     _activeTorrentList = new Window_ActiveTorrentList();
 
-                    GUIWindow tmp = _activeTorrentList as GUIWindow;
+                    GUIWindow tmp = _activeTorrentList;
 
                     tmp.Init();
                     tmp.Restore();
@@ -639,7 +639,7 @@ namespace Tortafen.MyTorrents
                 {
                     _TorrentList = new Window_TorrentList();
 
-                    GUIWindow tmp = _TorrentList as GUIWindow;
+                    GUIWindow tmp = _TorrentList;
 
                     tmp.Init();
                     tmp.Restore();
@@ -658,7 +658,7 @@ namespace Tortafen.MyTorrents
                 if (_TorrentSearch == null)
                 {
                     _TorrentSearch = new View_TorrentSearch();
-                    GUIWindow tmp = _TorrentSearch as GUIWindow;
+                    GUIWindow tmp = _TorrentSearch;
 
                     tmp.Init();
                     tmp.Restore();
@@ -678,7 +678,7 @@ namespace Tortafen.MyTorrents
                 {
                     _TorrentWatchList = new View_TorrentWatchList(ref _torrentWatchlist);
 
-                    GUIWindow tmp = _TorrentWatchList as GUIWindow;
+                    GUIWindow tmp = _TorrentWatchList;
 
                     tmp.Init();
                     tmp.Restore();
@@ -698,7 +698,7 @@ namespace Tortafen.MyTorrents
                 {
                     _TorrentRss = new View_TorrentRSS();
 
-                    GUIWindow tmp = _TorrentRss as GUIWindow;
+                    GUIWindow tmp = _TorrentRss;
 
                     tmp.Init();
                     tmp.Restore();
@@ -717,7 +717,7 @@ namespace Tortafen.MyTorrents
                 if (_TorrentLog == null)
                 {
                     _TorrentLog = new View_TorrentLog();
-                    GUIWindow tmp = _TorrentLog as GUIWindow;
+                    GUIWindow tmp = _TorrentLog;
 
                     tmp.Init();
                     tmp.Restore();
@@ -736,18 +736,18 @@ namespace Tortafen.MyTorrents
                     // Selecting the placeholder item does nothing.
                     if (torrentList.SelectedListItem.AlbumInfoTag as UTorrent == null) return;
 
-                    GUIWindow _TorrentDetails = GUIWindowManager.GetWindow((int)Window.WINDOW_MYTORRENTS_DETAILS);
-                    if (_TorrentDetails == null)
+                    GUIWindow torrentDetails = GUIWindowManager.GetWindow((int)Window.WINDOW_MYTORRENTS_DETAILS);
+                    if (torrentDetails == null)
                     {
-                        _TorrentDetails = new View_TorrentDetails() as GUIWindow;
-                        (_TorrentDetails as View_TorrentDetails).Init();
-                        _TorrentDetails.Restore();
-                        _TorrentDetails.LoadSkin();
+                        torrentDetails = new View_TorrentDetails();
+                        torrentDetails.Init();
+                        torrentDetails.Restore();
+                        torrentDetails.LoadSkin();
 
-                        GUIWindowManager.Add(ref _TorrentDetails);
+                        GUIWindowManager.Add(ref torrentDetails);
                     }
 
-                    (_TorrentDetails as View_TorrentDetails).TorrentHash = (torrentList.SelectedListItem.AlbumInfoTag as UTorrent).Hash;
+                    (torrentDetails as View_TorrentDetails).TorrentHash = (torrentList.SelectedListItem.AlbumInfoTag as UTorrent).Hash;
 
                     // The hash is set before activation so the details view opens on the chosen
                     // torrent.

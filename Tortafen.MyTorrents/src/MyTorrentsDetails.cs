@@ -51,7 +51,7 @@ namespace Tortafen.MyTorrents
                 list.Add(item);
                 // Shows the size and the percent done. For example, 512 MB downloaded of 1024 MB
                 // gives "1 GB (50.00%)"-style text with 50.00. A file of no bytes is complete.
-                item.Label2 = string.Format("{0} ({1:F2}%)", UnitConvert.SizeToString(file.Filesize), file.Filesize == 0 ? 100 : (((double)file.Downloaded / (double)file.Filesize) * (double)100));
+                item.Label2 = string.Format("{0} ({1:F2}%)", UnitConvert.SizeToString(file.Filesize), file.Filesize == 0 ? 100 : ((double)file.Downloaded / file.Filesize * 100));
 
             }
 
@@ -148,7 +148,7 @@ namespace Tortafen.MyTorrents
 
                     // WebUI is placed directly before "proxy", so it is expected to end with '/'.
                     // FileIndex is the file's position within the torrent.
-                    string FullFileURI1 = string.Format("{0}proxy?sid={1}&file={2}", WebUI, selected.uTorrent.StreamID, FileIndex);
+                    string FullFileURI = string.Format("{0}proxy?sid={1}&file={2}", WebUI, selected.uTorrent.StreamID, FileIndex);
 
                     g_Player.PlayBackEnded -= new g_Player.EndedHandler(OnPlayBackEnded);
                     g_Player.PlayBackStopped -= new g_Player.StoppedHandler(OnPlayBackStopped);
@@ -157,14 +157,14 @@ namespace Tortafen.MyTorrents
                     if (MediaPortal.Util.Utils.VideoExtensions.Contains(GetExtension(file.Filename)))
                     {
                         
-                        g_Player.PlayVideoStream(FullFileURI1, file.Filename);
+                        g_Player.PlayVideoStream(FullFileURI, file.Filename);
                         g_Player.ShowFullScreenWindow();
                         g_Player.FullScreen = true;
                     }
                     if (MediaPortal.Util.Utils.AudioExtensions.Contains(GetExtension(file.Filename)))
                     {
 
-                        g_Player.PlayAudioStream(FullFileURI1);
+                        g_Player.PlayAudioStream(FullFileURI);
                     }
 
                     break;
@@ -186,8 +186,7 @@ namespace Tortafen.MyTorrents
             string ext = GetExtension(filename);
             bool video = MediaPortal.Util.Utils.VideoExtensions.Contains(ext);
             bool audio = MediaPortal.Util.Utils.AudioExtensions.Contains(ext);
-            return video ? true : audio;
-           
+            return video || audio;
         }
 
         /// <summary>
@@ -198,8 +197,7 @@ namespace Tortafen.MyTorrents
         {
             int i = filename.LastIndexOf('.');
             if (i < 0) return string.Empty;
-            string ext = filename.Substring(i);
-            return ext;
+            return filename.Substring(i);
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Tortafen.MyTorrents
                                 {
                                     count++;
                                     Log.Instance().Print(string.Format("Match {0}", m.Title));
-                                    bool b = TorrentEngine.Instance().StartDownloading(m.Url, "", true, m.cookie, m.Id, "", "", this.folder);
+                                    TorrentEngine.Instance().StartDownloading(m.Url, "", true, m.cookie, m.Id, "", "", this.folder);
                                 }
                             }
                             
@@ -136,17 +136,17 @@ namespace Tortafen.MyTorrents
                                 {
                                     // Reset for each result and episode pair, so the log shows 0
                                     // or 1 for each pair.
-                                    int a = 0;
+                                    int found = 0;
                                     Log.Instance().Print(string.Format("Searching for episode [{0}]", ep));
                                     
                                     if (m.Title.Contains(ep) && m.Title.IndexOf(this.quality) != -1 && m.Title.IndexOf(this.source) != -1)
                                     {
-                                        a++;
+                                        found++;
                                         Log.Instance().Print(string.Format("Match {0}", m.Title));
-                                        bool b = TorrentEngine.Instance().StartDownloading(m.Url, "", true, m.cookie, m.Id, "", "", this.folder);
+                                        TorrentEngine.Instance().StartDownloading(m.Url, "", true, m.cookie, m.Id, "", "", this.folder);
                                     }
 
-                                    Log.Instance().Print(string.Format("[{0}] matches found for episodes [{1}]", a, m.Title));
+                                    Log.Instance().Print(string.Format("[{0}] matches found for episodes [{1}]", found, m.Title));
                                 }
                                 
                             }

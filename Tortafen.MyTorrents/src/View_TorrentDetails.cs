@@ -28,7 +28,7 @@ namespace Tortafen.MyTorrents
 
         public override int GetID
         {
-            get { return 5681; }
+            get { return (int)Window.WINDOW_MYTORRENTS_DETAILS; }
             set { }
         }
 

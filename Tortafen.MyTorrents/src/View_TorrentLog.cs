@@ -14,7 +14,7 @@ namespace Tortafen.MyTorrents
         {
             // Window id this screen is registered and navigated to by; the setter ignores
             // assignment so the id stays fixed.
-            get { return 5684; }
+            get { return (int)Window.WINDOW_MYTORRENTS_LOG; }
             set { }
         }
 

@@ -27,7 +27,7 @@ namespace Tortafen.MyTorrents
 
         public override int GetID
         {
-            get { return 5683; }
+            get { return (int)Window.WINDOW_MYTORRENTS_RSS; }
             set { }
         }
 

@@ -31,7 +31,7 @@ namespace Tortafen.MyTorrents
 
         public override int GetID
         {
-            get { return 5682; }
+            get { return (int)Window.WINDOW_MYTORRENTS_SEARCH; }
             set { }
         }
 

@@ -19,7 +19,7 @@ namespace Tortafen.MyTorrents
 
         public override int GetID
         {
-            get { return 5685; }
+            get { return (int)Window.WINDOW_MYTORRENTS_WATCHLIST; }
             set { }
         }
 

@@ -11,7 +11,7 @@ namespace Tortafen.MyTorrents
     {
         public override int GetID
         {
-            get { return 5680; }
+            get { return (int)Window.WINDOW_MYTORRENTS_ACTIVETORRENTS; }
             set { }
         }
 

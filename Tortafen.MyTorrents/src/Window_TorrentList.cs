@@ -32,16 +32,16 @@ namespace Tortafen.MyTorrents
             if (torrentList == null) return;
             // The selection is restored by position, not by item, so after a refresh that changes
             // the list the cursor may land on a different entry.
-            int foci = torrentList.SelectedListItemIndex;
+            int selectedIndex = torrentList.SelectedListItemIndex;
             torrentList.Clear();
             if (_state == State.Labels)
             {
                 
-                foreach (UTorrentLabel torrent in TorrentEngine.Instance().TorrentSession.Labels)
+                foreach (UTorrentLabel label in TorrentEngine.Instance().TorrentSession.Labels)
                 {
                     MediaPortal.GUI.Library.GUIListItem item = new MediaPortal.GUI.Library.GUIListItem(string.Format("{0} ({1})",
-                        torrent.Name == "" ? "No label" : torrent.Name, torrent.Count));
-                    item.AlbumInfoTag = torrent;
+                        label.Name == "" ? "No label" : label.Name, label.Count));
+                    item.AlbumInfoTag = label;
                     torrentList.Add(item);
                 }
             }
@@ -66,7 +66,7 @@ namespace Tortafen.MyTorrents
                 torrentList.Add(item);
             }
             MediaPortal.GUI.Library.GUIPropertyManager.SetProperty("#MyTorrents.Count", string.Format("{0}", torrentList.ListItems.Count));
-            torrentList.SelectedListItemIndex = foci;
+            torrentList.SelectedListItemIndex = selectedIndex;
         }
 
         [MediaPortal.GUI.Library.SkinControlAttribute(5)]
@@ -83,7 +83,7 @@ namespace Tortafen.MyTorrents
         {
             // The window manager identifies this window by this fixed ID, and the setter ignores
             // assignments.
-            get { return 5679; }
+            get { return (int)Window.WINDOW_MYTORRENTS_ALLTORRENTS; }
             set
             {
                 
@@ -162,7 +162,7 @@ namespace Tortafen.MyTorrents
                         if (window == null)
                         {
                             window = new View_TorrentDetails();
-                            (window as View_TorrentDetails).Init();
+                            window.Init();
                             window.Restore();
                             window.LoadSkin();
                             MediaPortal.GUI.Library.GUIWindowManager.Add(ref window);
