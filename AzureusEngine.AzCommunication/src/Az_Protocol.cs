@@ -14,7 +14,7 @@ namespace AzureusEngine.AzCommunication
     {
         private Credentials _cred;
         private String _conID;
-        private String _intID;
+        private String _objectID;
         private DownloadManager dl_mgr;
         private TorrentManager t_mgr;
 
@@ -77,8 +77,7 @@ namespace AzureusEngine.AzCommunication
         /// </summary>
         internal String IDGenerator()
         {
-            Guid g = Guid.NewGuid();
-            return g.GetHashCode().ToString();
+            return Guid.NewGuid().GetHashCode().ToString();
         }
 
         public bool InitConnection()
@@ -104,11 +103,11 @@ namespace AzureusEngine.AzCommunication
             // Get a web response
             Singleton sing = new Singleton(request.GetResponse().GetResponseStream());
             _conID = sing.ConID;
-            _intID = sing.objID;
+            _objectID = sing.objID;
 
             // The Singleton constructor turns a missing connection id into an empty string, so
             // that fails here as null does.
-            if (!String.IsNullOrEmpty(_conID) && _intID != null)
+            if (!String.IsNullOrEmpty(_conID) && _objectID != null)
             {
                 // Both managers are fetched eagerly here, which replaces any instances cached
                 // earlier by the lazy properties.
@@ -129,7 +128,7 @@ namespace AzureusEngine.AzCommunication
             writer.WriteStartElement("REQUEST");
             writer.WriteStartElement("OBJECT");
             // The session object id from getSingleton is the target object of this call.
-            writer.WriteElementString("_object_id", _intID);
+            writer.WriteElementString("_object_id", _objectID);
             writer.WriteEndElement();
             writer.WriteElementString("METHOD", "getTorrentManager");
             writer.WriteElementString("CONNECTION_ID", _conID);
@@ -139,8 +138,7 @@ namespace AzureusEngine.AzCommunication
             writer.Close();
 
 
-            TorrentManager tm = new TorrentManager(request.GetResponse().GetResponseStream(), this);
-            return tm;
+            return new TorrentManager(request.GetResponse().GetResponseStream(), this);
         }
 
         public DownloadManager GetDownloadManager()
@@ -152,7 +150,7 @@ namespace AzureusEngine.AzCommunication
             writer.WriteStartDocument();
             writer.WriteStartElement("REQUEST");
             writer.WriteStartElement("OBJECT");
-            writer.WriteElementString("_object_id", _intID);
+            writer.WriteElementString("_object_id", _objectID);
             writer.WriteEndElement();
             writer.WriteElementString("METHOD", "getDownloadManager");
             writer.WriteElementString("CONNECTION_ID", _conID);
@@ -162,8 +160,7 @@ namespace AzureusEngine.AzCommunication
             writer.Close();
 
 
-            DownloadManager dm = new DownloadManager(request.GetResponse().GetResponseStream(), this);
-            return dm;
+            return new DownloadManager(request.GetResponse().GetResponseStream(), this);
         }
 
     }

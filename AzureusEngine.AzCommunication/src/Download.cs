@@ -32,7 +32,7 @@ namespace AzureusEngine.AzCommunication
         private Stats _stats;
         private Torrent _torrent;
 
-        private Scrape_Result _anresult;
+        private Scrape_Result _announceResult;
 
 
         #region Properties
@@ -147,7 +147,7 @@ namespace AzureusEngine.AzCommunication
         {
             get
             {
-                return _anresult;
+                return _announceResult;
             }
         }
 
@@ -192,7 +192,7 @@ namespace AzureusEngine.AzCommunication
             _torrent = new Torrent(ms);
 
             ms = new MemoryStream(Encoding.UTF8.GetBytes("<root>" + doc.SelectSingleNode("//announce_result").InnerXml + "</root>"));
-            _anresult = new Scrape_Result(ms);
+            _announceResult = new Scrape_Result(ms);
 
             // This makes a network round trip during construction. It also depends on
             // TorrentManager.TA_CATEGORY, which is only set once a TorrentManager has been built;

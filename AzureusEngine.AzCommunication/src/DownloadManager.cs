@@ -131,8 +131,7 @@ namespace AzureusEngine.AzCommunication
             writer.WriteEndDocument();
             writer.Close();
 
-            Download dl = new Download(request.GetResponse().GetResponseStream(),prot);
-            return dl;
+            return new Download(request.GetResponse().GetResponseStream(),prot);
         }
 
         /// <summary>
@@ -165,8 +164,7 @@ namespace AzureusEngine.AzCommunication
             writer.Close();
 
 
-            Download dl = new Download(request.GetResponse().GetResponseStream(), prot);
-            return dl;
+            return new Download(request.GetResponse().GetResponseStream(), prot);
         }
     }
 }

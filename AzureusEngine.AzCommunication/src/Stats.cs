@@ -70,7 +70,7 @@ namespace AzureusEngine.AzCommunication
             get
             {
                 // 1 << 20 is 1048576, so 2097152 bytes gives 2.
-                return _Downloaded_Size / ((double)(1 << 20)); // convert to megabytes
+                return _Downloaded_Size / (1 << 20); // convert to megabytes
             }
         }
 
@@ -110,7 +110,7 @@ namespace AzureusEngine.AzCommunication
         {
             get
             {
-                return _Uploaded / ((double)(1 << 20)); //Convert to MB
+                return _Uploaded / (1 << 20); //Convert to MB
             }
         }
 

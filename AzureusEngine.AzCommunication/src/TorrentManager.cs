@@ -80,8 +80,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteEndElement();
             xmlText.WriteEndDocument();
             xmlText.Close();
-            TorrentDownloader td = new TorrentDownloader(request.GetResponse().GetResponseStream(), prot);
-            return td;
+            return new TorrentDownloader(request.GetResponse().GetResponseStream(), prot);
         }
 
         public 
@@ -89,8 +88,8 @@ namespace AzureusEngine.AzCommunication
         {
             // Sends the raw bytes as uppercase hex with no separators, for example {0x64, 0x31}
             // becomes "6431", which doubles the payload size.
-            string ret = BitConverter.ToString(arr);
-            ret = ret.Replace("-", "");
+            string hex = BitConverter.ToString(arr);
+            hex = hex.Replace("-", "");
             System.Net.HttpWebRequest request = prot.CreateRequest();
             System.IO.Stream send = request.GetRequestStream();
             XmlTextWriter xmlText = new XmlTextWriter(send, Encoding.GetEncoding("ISO-8859-1"));
@@ -102,7 +101,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.WriteElementString("METHOD", "createFromBEncodedData[byte[]]");
 
             xmlText.WriteStartElement("PARAMS");
-            xmlText.WriteElementString("ENTRY", ret);
+            xmlText.WriteElementString("ENTRY", hex);
             xmlText.WriteEndElement();
             // add generic data 
             xmlText.WriteElementString("CONNECTION_ID", prot.ConnectionID);
@@ -113,8 +112,7 @@ namespace AzureusEngine.AzCommunication
             xmlText.Close();
             // The response stream is parsed directly, without the <root> re-wrap the Download
             // constructor uses.
-            Torrent d = new Torrent(request.GetResponse().GetResponseStream());
-            return d;
+            return new Torrent(request.GetResponse().GetResponseStream());
         }
 
 

@@ -159,8 +159,6 @@ namespace Tortafen.AzureusEngine {
                 UTorrentList allList = new UTorrentList();
                 UTorrentList activeList = new UTorrentList();
                 // An empty download list leaves all three lists empty.
-                Dictionary<string, Download> opTorrentMapping = new Dictionary<string, Download>();
-
                 Dictionary<String, int> labelCount = new Dictionary<string,int>();
                 
                 foreach (Download down in prot.DownloadManager.Downloads ) {
@@ -404,8 +402,7 @@ namespace AzureusEngine.AzCommunication {
             // GetResponse, so the body is complete when the request is sent.
             writer.Close();
 
-            Torrent torrent = new Torrent(request.GetResponse().GetResponseStream() );
-            return torrent;
+            return new Torrent(request.GetResponse().GetResponseStream() );
         }
     }
 }
