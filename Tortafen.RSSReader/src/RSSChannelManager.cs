@@ -126,7 +126,7 @@ namespace Tortafen.RSSReader
                     // and finish in any order.
                     ChannelUpdate del = new ChannelUpdate(channel.Update);
                     // Initiate the Asychronous call.
-                    IAsyncResult ar = del.BeginInvoke(new AsyncCallback(ChannelUpdated), del);
+                    del.BeginInvoke(new AsyncCallback(ChannelUpdated), del);
                 }
             }
         }

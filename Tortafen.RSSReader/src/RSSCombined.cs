@@ -73,7 +73,7 @@ namespace Tortafen.RSSReader
         {
             get
             {
-                return this._mydescription; ;
+                return this._mydescription;
             }
             set
             {

@@ -18,10 +18,10 @@ namespace Tortafen.Action
 
         internal void Invoke(IAction action, long after, bool ownThread)
         {
-            ActionRunner ap = new ActionRunner(action, after, ownThread);
+            ActionRunner runner = new ActionRunner(action, after, ownThread);
             // Subscribe before adding, so the finished runner is always removed from the list.
-            ap.ActionDone += new ActionDone(ar_ActionDone);
-            _actions.Add(ap);
+            runner.ActionDone += new ActionDone(ar_ActionDone);
+            _actions.Add(runner);
         }
 
         void ar_ActionDone(ActionRunner action)

@@ -8,17 +8,17 @@ namespace Tortafen.UTorrentEngine
     /// </summary>
     public class UTorrentBaseResponse
     {
-        private int _bv;
+        private int _build;
         private IList<object[]> _labels;
-        private IList<object> _torrentsAr;
+        private IList<object> _torrents;
         private string _torrentc;
         private IList<object> _rssFeeds;
         private IList<object> _rssFilters;
 
         public int build
         {
-            get { return _bv; }
-            set { _bv = value; }
+            get { return _build; }
+            set { _build = value; }
         }
 
         /// <summary>
@@ -35,8 +35,8 @@ namespace Tortafen.UTorrentEngine
         /// </summary>
         public IList<object> torrents
         {
-            get { return _torrentsAr; }
-            set { _torrentsAr = value; }
+            get { return _torrents; }
+            set { _torrents = value; }
         }
 
         public string torrentc
